@@ -371,9 +371,9 @@ public class SC_Chara : MonoBehaviour
 
     public void Life()
     {
-        // previousLife starts at 0, so the hit trigger only fires for drops seen after the first
+        // Live counts damage upward, so the hit trigger fires whenever it rises since the previous
         // frame.
-        if (previousLife > Live)
+        if (previousLife < Live)
         {
             anim.SetTrigger("Hit_Trigger");
         }

@@ -104,6 +104,12 @@ public class SC_Infirmier : MonoBehaviour
                 agent.SetDestination(Target.transform.position);
             }
         }
+
+        // Once the round is lost or won, the life bar is removed.
+        if(SC_Manager.Current.GStat == SC_Manager.GameState.Lose || SC_Manager.Current.GStat == SC_Manager.GameState.Win)
+        {
+            SC_EnemyLife.Current.RemoveAlertObject(this.gameObject);
+        }
     }
     #endregion
 
@@ -139,13 +145,6 @@ public class SC_Infirmier : MonoBehaviour
                 anim.SetTrigger("Move_Trigger");
                 mat.SetFloat("_SicknessIntensity", 0);
             }
-        }
-
-        // Live only runs during Play, so this removal branch is reached only in frames when the
-        // state is Play.
-        if(SC_Manager.Current.GStat == SC_Manager.GameState.Lose || SC_Manager.Current.GStat == SC_Manager.GameState.Win)
-        {
-            SC_EnemyLife.Current.RemoveAlertObject(this.gameObject);
         }
     }
 
@@ -251,9 +250,8 @@ public class SC_Infirmier : MonoBehaviour
     {
         Vector3 HeadTargetDirection = Chara.transform.position - transform.position;
         float Distance = HeadTargetDirection.magnitude;
-        // This is a scaled dot product, not a true angle; it grows with distance, and anyone
-        // behind the nurse gives a negative value that always passes the check.
-        float AngleDirection = Vector3.Dot(transform.forward, HeadTargetDirection) * Mathf.Rad2Deg;
+        // The angle in degrees between the nurse's facing and the direction to the player.
+        float AngleDirection = Vector3.Angle(transform.forward, HeadTargetDirection);
         AngleDirection %= 360;
 
         if (Distance < DistanceDetection && AngleDirection < AngleDetection)

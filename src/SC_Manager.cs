@@ -59,6 +59,7 @@ public class SC_Manager : MonoBehaviour
         if (GStat == GameState.Play)
         {
             ManagementTimer();
+            ManageInfirmier();
         }
     }
 

@@ -64,6 +64,11 @@ public class SC_Patient : MonoBehaviour
             Move();
             Anim();
         }
+
+        if(SC_Manager.Current.GStat == SC_Manager.GameState.Lose || SC_Manager.Current.GStat == SC_Manager.GameState.Win)
+        {
+            SC_EnemyLife.Current.RemoveAlertObject(gameObject);
+        }
     }
 
     private void Live()
@@ -95,11 +100,6 @@ public class SC_Patient : MonoBehaviour
                 anim.SetTrigger("Move_Trigger");
                 mat.SetFloat("_SicknessIntensity", 0.0f);
             }
-        }
-
-        if(SC_Manager.Current.GStat == SC_Manager.GameState.Lose || SC_Manager.Current.GStat == SC_Manager.GameState.Win)
-        {
-            SC_EnemyLife.Current.RemoveAlertObject(gameObject);
         }
     }
 
