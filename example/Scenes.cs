@@ -56,7 +56,7 @@ public static class Scenes
     {
         GameObject menuObject = Make("MainMenu");
         Animator anim = menuObject.AddComponent<Animator>();
-        anim.Controller["Intro"] = Clip("Intro", 3f, "HideBELNENEX");
+        anim.Controller["Intro"] = Clip("Intro", 2.5f, "HideBELNENEX");
         anim.Controller["MainmenuToCredits"] = Clip("MainmenuToCredits", 1f,
             "HideEventSystem", "HideMainmenu", "HideGameTitle", "ShowCredits", "SelectCreditBackBtn", "ShowEventSystem");
         anim.Controller["CreditsToMainmenu"] = Clip("CreditsToMainmenu", 1f,
@@ -149,7 +149,7 @@ public static class Scenes
         player.AttackCD = 0.25f;
         player.AttackForce = 300f;
         player.UltimeRange = 10f;
-        player.UltimeDamage = 10;
+        player.UltimeDamage = 4;
         player.UltimeCD = 4f;
         player.UltimeCost = 40f;
         player.AnimTransition = 0.2f;

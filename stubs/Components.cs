@@ -64,17 +64,18 @@ namespace UnityEngine
 
         internal void Tick()
         {
+            // Times are met in the frame nearest to them, as frame steps add up inexactly.
             Clip playing = clip;
-            float before = time;
+            float before = time, half = Time.deltaTime / 2;
             time += Time.deltaTime;
             foreach (var e in playing?.Events ?? new (float, string)[0])
             {
-                if (e.Time > before && e.Time <= time)
+                if (e.Time > before + half && e.Time <= time + half)
                 {
                     Engine.SendAll(gameObject, e.Method);
                 }
             }
-            if (playing != null && clip == playing && time >= playing.Length && !playing.Hold)
+            if (playing != null && clip == playing && time + half >= playing.Length && !playing.Hold)
             {
                 clip = null;
             }
