@@ -23,13 +23,12 @@ public static class Program
                 continue;
             }
             float value = 0f;
-            bool number = word.Length == 3 && float.TryParse(word[2], out value);
-            if (word.Length == 2 && word[0] == "wait" && float.TryParse(word[1], out float seconds))
+            if (word.Length == 2 && word[0] == "wait" && float.TryParse(word[1], out value))
             {
-                Engine.Run(seconds);
+                Engine.Run(value);
                 System.Console.WriteLine(Show());
             }
-            else if (number && word[0] == "axis")
+            else if (word.Length == 3 && word[0] == "axis" && float.TryParse(word[2], out value))
             {
                 Input.SetAxis(word[1], value);
             }

@@ -184,7 +184,7 @@ public static class Scenes
         exitZone.radius = 1.5f;
 
         manager.Infirmier = NursePrefab(lifeBar);
-        Object.Instantiate(manager.Infirmier, new Vector3(10f, 0f, 16f), Quaternion.Euler(0f, 270f, 0f), null).name = "Infirmier";
+        Object.Instantiate(manager.Infirmier, new Vector3(8f, 0f, 14f), Quaternion.Euler(0f, 270f, 0f), null).name = "Infirmier";
     }
 
     /// <summary>What patients and nurses share: tag, layer 10, collider, agent, animator and a body.</summary>

@@ -8,12 +8,17 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Each test starts the program afresh, builds the scenes through the host and drives them by input and frames.</summary>
-public class GameTests
+public class GameTests : IDisposable
 {
     public GameTests()
     {
         PlayerPrefs.Path = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
         Scenes.Start();
+    }
+
+    public void Dispose()
+    {
+        File.Delete(PlayerPrefs.Path);
     }
 
     static T Get<T>(string name)
@@ -328,10 +333,10 @@ public class GameTests
         Level();
         SC_Infirmier nurse = Get<SC_Infirmier>("Infirmier");
         SC_Chara chara = Get<SC_Chara>("Chara");
-        chara.transform.position = new Vector3(14f, 0f, 16f);
+        chara.transform.position = new Vector3(12f, 0f, 14f);
         Engine.Run(0.1f);
         Assert.Null(nurse.Target);
-        chara.transform.position = new Vector3(4f, 0f, 16f);
+        chara.transform.position = new Vector3(2f, 0f, 14f);
         Engine.Frame();
         Assert.Same(chara.gameObject, nurse.Target);
         RunUntil(() => nurse.AttackLaunch);
