@@ -110,7 +110,7 @@ namespace UnityEngine
             Each("LateUpdate");
             foreach (Job j in Routines.ToArray())
             {
-                if (j.Frame < FrameCount && Routines.Contains(j) && !j.Body.MoveNext())
+                if (j.Frame < FrameCount && !j.Body.MoveNext())
                 {
                     Routines.Remove(j);
                 }
