@@ -83,12 +83,13 @@ namespace UnityEngine
         /// </summary>
         internal static void Simulate()
         {
+            Collider[] colliders = Engine.Live<Collider>();
             foreach (Rigidbody body in Engine.Live<Rigidbody>())
             {
                 body.transform.position += body.velocity * Time.deltaTime;
                 body.velocity *= Math.Max(0f, 1f - body.drag * Time.deltaTime);
                 Collider own = body.GetComponent<Collider>();
-                foreach (Collider other in own == null ? new Collider[0] : Engine.Live<Collider>())
+                foreach (Collider other in own == null ? new Collider[0] : colliders)
                 {
                     bool overlap = other != own && other.isTrigger && Vector3.Distance(own.transform.position, other.transform.position) < own.radius + other.radius;
                     if (!overlap)
