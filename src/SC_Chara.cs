@@ -209,9 +209,9 @@ public class SC_Chara : MonoBehaviour
         //RIGHT STICK ROTATE
         if (Mathf.Abs(Input.GetAxis("RotateX")) > 0.1f || Mathf.Abs(Input.GetAxis("RotateY")) > 0.1f)
         {
-            // RotateX drives the atan2 x term and RotateY the y term; the result is snapped onto
-            // the yaw with no smoothing.
-            Vector2 VecRotate = new Vector2(Input.GetAxisRaw("RotateX"), Input.GetAxisRaw("RotateY")) * Time.deltaTime;
+            // As with the move stick, RotateY drives the atan2 x term and RotateX the y term, so
+            // forward aims at 0 degrees; the result is snapped onto the yaw with no smoothing.
+            Vector2 VecRotate = new Vector2(Input.GetAxisRaw("RotateY"), Input.GetAxisRaw("RotateX")) * Time.deltaTime;
             VecRotate = VecRotate.normalized;
             var angleRotate = Mathf.Rad2Deg * Mathf.Atan2(VecRotate.y, VecRotate.x);
             var eulerDirectRotate = new Vector3(0, angleRotate, 0);

@@ -150,8 +150,8 @@ public class SC_Infirmier : MonoBehaviour
 
     private void ChoseTarget()
     {
-        // A nurse chasing the player does not look for sick people to heal.
-        if (!HasTarget && (Target != Chara))
+        // A sick nurse, or one chasing the player, does not look for sick people to heal.
+        if (!HasTarget && (Target != Chara) && !IsSick)
         {
             // Only sick people nearer than DetectionPatient are picked, and the nearest one wins.
             float TargetDistanceDetection = DetectionPatient;
@@ -215,7 +215,7 @@ public class SC_Infirmier : MonoBehaviour
                             {
                                 TargetSC.Life = TargetSC.LifeStart;
                                 TargetSC.IsSick = false;
-                                TargetSC.agent.speed = Speed;
+                                TargetSC.agent.speed = TargetSC.Speed;
                                 TargetSC.WillBeSave = false;
                                 // Curing someone takes their points back off the score and removes
                                 // them from the sick list.
@@ -233,7 +233,7 @@ public class SC_Infirmier : MonoBehaviour
                             {
                                 TargetSC.Life = TargetSC.LifeStart;
                                 TargetSC.IsSick = false;
-                                TargetSC.agent.speed = Speed;
+                                TargetSC.agent.speed = TargetSC.Speed;
                                 TargetSC.WillBeSave = false;
                                 SC_Manager.Current.Score -= TargetSC.Point;
                                 SC_Manager.Current.SickPeople.Remove(Target);
@@ -256,14 +256,19 @@ public class SC_Infirmier : MonoBehaviour
 
         if (Distance < DistanceDetection && AngleDirection < AngleDetection)
         {
-            // The dropped heal target is put back on the sick list so other nurses can pick it;
-            // its WillBeSave claim is left set.
+            // The dropped heal target stays on the sick list and its claim is released, so other
+            // nurses can pick it.
             if(Target != Chara)
             {
-                if (Target != null)
+                if (Target != null && TargetType == "Patient")
                 {
-                    SC_Manager.Current.SickPeople.Add(Target);
+                    Target.GetComponent<SC_Patient>().WillBeSave = false;
                 }
+                else if (Target != null)
+                {
+                    Target.GetComponent<SC_Infirmier>().WillBeSave = false;
+                }
+                HasTarget = false;
                 Target = Chara;
             }
         }

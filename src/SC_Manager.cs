@@ -38,6 +38,7 @@ public class SC_Manager : MonoBehaviour
     public int NumberOfInfirmierSpawned;
     public float NumberofinfirmierPowerUp;
     public int InfirmierLiveMax;
+    public int InfirmierLiveBonus;
     public float TimeBeforChangeScene;
     public static SC_Manager Current { get { return current; } }
     static SC_Manager current;
@@ -80,8 +81,8 @@ public class SC_Manager : MonoBehaviour
     public void ManagementGame()
     {
         // Pause flips both GStat and Time.timeScale, so everything driven by deltaTime freezes
-        // while the pause screen is shown.
-        if (Input.GetButtonUp("Pause"))
+        // while the pause screen is shown; once the round is lost or won, Pause does nothing.
+        if (Input.GetButtonUp("Pause") && GStat != GameState.Lose && GStat != GameState.Win)
         {
             Paused = !Paused;
 
@@ -109,8 +110,8 @@ public class SC_Manager : MonoBehaviour
     }
 
     /// <summary>
-    /// Every NumberofinfirmierPowerUp spawns, LifeStart on the Infirmier prefab asset itself grows
-    /// by InfirmierLiveMax, so later spawns start tougher. SpawnInfirmier must not be empty.
+    /// Every NumberofinfirmierPowerUp spawns, the life added to each spawned Infirmier grows by
+    /// InfirmierLiveMax, so later spawns start tougher. SpawnInfirmier must not be empty.
     /// </summary>
     public void ManageInfirmier()
     {
@@ -125,11 +126,11 @@ public class SC_Manager : MonoBehaviour
             if(NumberOfInfirmierSpawned >= NumberofinfirmierPowerUp)
             {
                 NumberOfInfirmierSpawned = 0;
-                Infirmier.GetComponent<SC_Infirmier>().LifeStart += InfirmierLiveMax;
+                InfirmierLiveBonus += InfirmierLiveMax;
             }
 
             var rnd = Random.Range(0, SpawnInfirmier.Length);
-            Instantiate(Infirmier, SpawnInfirmier[rnd].position, Quaternion.identity, InfirmierParent);
+            Instantiate(Infirmier, SpawnInfirmier[rnd].position, Quaternion.identity, InfirmierParent).GetComponent<SC_Infirmier>().LifeStart += InfirmierLiveBonus;
         }
 
     }

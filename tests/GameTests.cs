@@ -105,11 +105,11 @@ public class GameTests : IDisposable
         Assert.InRange(chara.rotation.eulerAngles.y, 88f, 92f);
         Assert.Equal(1f, anim.GetFloat("BlendIdleMove"));
         Assert.Equal(1f, anim.GetFloat("BlendXY"));
-        Input.SetAxis("RotateX", -1f);
+        Input.SetAxis("RotateY", -1f);
         Engine.Frame();
         Assert.Equal(180f, chara.rotation.eulerAngles.y, 1);
         Input.SetAxis("Horizontal", 0f);
-        Input.SetAxis("RotateX", 0f);
+        Input.SetAxis("RotateY", 0f);
         Engine.Run(1f);
         Assert.Equal(0f, anim.GetFloat("BlendIdleMove"));
     }
@@ -321,10 +321,15 @@ public class GameTests : IDisposable
         Assert.True(near.WillBeSave);
         RunUntil(() => !near.IsSick);
         Assert.Equal((10, 10), (near.Life, SC_Manager.Current.Score));
-        Assert.True(near.agent.speed > 0f);
+        Assert.Equal(2f, near.agent.speed);
         Assert.Equal(new[] { far.gameObject }, SC_Manager.Current.SickPeople);
         Engine.Frame();
         Assert.Same(far.gameObject, nurse.Target);
+        Scenes.Get("Chara").transform.position = nurse.transform.position + nurse.transform.forward * 2f;
+        Engine.Frame();
+        Assert.Equal("Chara", nurse.Target.name);
+        Assert.Equal(new[] { far.gameObject }, SC_Manager.Current.SickPeople);
+        Assert.False(far.WillBeSave);
     }
 
     [Fact]
@@ -367,6 +372,9 @@ public class GameTests : IDisposable
         Engine.Run(4f);
         Assert.Equal(live, chara.Live);
         Assert.Equal("IdleInfected", nurse.GetComponent<Animator>().State);
+        GameObject healer = UnityEngine.Object.Instantiate(SC_Manager.Current.Infirmier, new Vector3(0f, 0f, 12f), Quaternion.identity, null);
+        Engine.Run(0.1f);
+        Assert.Same(nurse.gameObject, healer.GetComponent<SC_Infirmier>().Target);
     }
 
     [Fact]
@@ -383,5 +391,6 @@ public class GameTests : IDisposable
         Engine.Run(1f);
         Assert.Equal(2, nurses.childCount);
         Assert.Equal(new[] { 10, 15 }, new[] { 0, 1 }.Select(i => nurses.GetChild(i).GetComponent<SC_Infirmier>().Life));
+        Assert.Equal(10, manager.Infirmier.GetComponent<SC_Infirmier>().LifeStart);
     }
 }
