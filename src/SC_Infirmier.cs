@@ -294,13 +294,13 @@ public class SC_Infirmier : MonoBehaviour
 
             if (AttackLaunch && !IsSick)
             {
-                float Life0 = AttackImage.fillAmount;
-                Life0 += Time.deltaTime * AttackImageSpeed;
-                AttackImage.fillAmount = Life0;
+                float AttackFill = AttackImage.fillAmount;
+                AttackFill += Time.deltaTime * AttackImageSpeed;
+                AttackImage.fillAmount = AttackFill;
 
                 // Once the wind-up bar is full its alpha keeps rising as a warning until the
                 // strike.
-                if (Life0 >= 1f)
+                if (AttackFill >= 1f)
                 {
                     Color ColorTarget = AttackImage.color;
                     ColorTarget.a += Time.deltaTime * AttackImageSpeed;
