@@ -281,19 +281,19 @@ public class SC_Chara : MonoBehaviour
         {
             if (AttackOn)
             {
-                int Count = 0;
+                int SpitIndex = 0;
                 for (int i = 0; i < transform.childCount; i++)
                 {
                     // Only the last child tagged Spit is kept as an index; index 0 is also the
                     // "none found" value, so a Spit child at index 0 is never removed.
                     if (transform.GetChild(i).tag == "Spit")
                     {
-                        Count = i;
+                        SpitIndex = i;
                     }
                 }
-                if (Count != 0)
+                if (SpitIndex != 0)
                 {
-                    Destroy(transform.GetChild(Count).gameObject);
+                    Destroy(transform.GetChild(SpitIndex).gameObject);
                 }
                 AttackParticuleOn = false;
                 AttackOn = false;
@@ -451,17 +451,17 @@ public class SC_Chara : MonoBehaviour
     {
         if (!AttackOn)
         {
-            int Count = 0;
+            int SpitIndex = 0;
             for (int i = 0; i < transform.childCount; i++)
             {
                 if (transform.GetChild(i).tag == "Spit")
                 {
-                    Count = i;
+                    SpitIndex = i;
                 }
             }
-            if (Count != 0)
+            if (SpitIndex != 0)
             {
-                Destroy(transform.GetChild(Count).gameObject);
+                Destroy(transform.GetChild(SpitIndex).gameObject);
                 AttackParticuleOn = false;
                 sounds.Pause();
             }
