@@ -69,7 +69,7 @@ public class SC_EnemyLife : MonoBehaviour
         Enemy.Add(new EnemyObject { Owner = Go, Icon = Img});
     }
 
-    public void RemoveAlertObject(GameObject o)
+    public void RemoveFromEnemy(GameObject o)
     {
         // RemoveAt inside a forward loop skips the element that slides into slot i, so two
         // adjacent entries for the same owner are not both removed.

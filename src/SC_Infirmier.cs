@@ -108,7 +108,7 @@ public class SC_Infirmier : MonoBehaviour
         // Once the round is lost or won, the life bar is removed.
         if(SC_Manager.Current.GStat == SC_Manager.GameState.Lose || SC_Manager.Current.GStat == SC_Manager.GameState.Win)
         {
-            SC_EnemyLife.Current.RemoveAlertObject(this.gameObject);
+            SC_EnemyLife.Current.RemoveFromEnemy(this.gameObject);
         }
     }
     #endregion

@@ -67,7 +67,7 @@ public class SC_Patient : MonoBehaviour
 
         if(SC_Manager.Current.GStat == SC_Manager.GameState.Lose || SC_Manager.Current.GStat == SC_Manager.GameState.Win)
         {
-            SC_EnemyLife.Current.RemoveAlertObject(gameObject);
+            SC_EnemyLife.Current.RemoveFromEnemy(gameObject);
         }
     }
 
