@@ -18,7 +18,7 @@ public class InfirmiereAttack : MonoBehaviour
     {
         // Fill rises by speed units per second toward 100, so at speed 20 the bar fills and wraps
         // to empty every 5 seconds.
-        currentAmount += 1f * speed * Time.deltaTime;
+        currentAmount += speed * Time.deltaTime;
         LoadingBar.GetComponent<Image>().fillAmount = currentAmount / 100;
         if(currentAmount >= 100)
         {

@@ -93,11 +93,11 @@ public class SC_EnemyLife : MonoBehaviour
         {
             if(E.Owner.GetComponent<SC_Patient>() != null)
             {
-                E.Icon.fillAmount = (float)E.Owner.GetComponent<SC_Patient>().Life / (float)E.Owner.GetComponent<SC_Patient>().LifeStart;
+                E.Icon.fillAmount = (float)E.Owner.GetComponent<SC_Patient>().Life / E.Owner.GetComponent<SC_Patient>().LifeStart;
             }
             else if (E.Owner.GetComponent<SC_Infirmier>() != null)
             {
-                E.Icon.fillAmount = (float)E.Owner.GetComponent<SC_Infirmier>().Life / (float)E.Owner.GetComponent<SC_Infirmier>().LifeStart;
+                E.Icon.fillAmount = (float)E.Owner.GetComponent<SC_Infirmier>().Life / E.Owner.GetComponent<SC_Infirmier>().LifeStart;
             }
 
             // Reparenting every frame puts icons under Parent even if they were created elsewhere.

@@ -79,7 +79,7 @@ public class SC_HUD : MonoBehaviour
         Timer.text = SC_Manager.Current.Timer.ToString("00");
         Score.text = SC_Manager.Current.Score.ToString();
         Infected.text = SC_Manager.Current.SickPeople.Count.ToString();
-        HP.fillAmount = (float)SC_Chara.Current.Live / (float)SC_Chara.Current.LiveMax;
+        HP.fillAmount = (float)SC_Chara.Current.Live / SC_Chara.Current.LiveMax;
         // Only the upper half of the bar reflects endurance: empty shows 0.5 and full shows 1.0.
         Endurance.fillAmount = ((SC_Chara.Current.Endurance / SC_Chara.Current.EnduranceMax) * 0.5f) + 0.5f;
     }

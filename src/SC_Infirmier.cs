@@ -252,7 +252,6 @@ public class SC_Infirmier : MonoBehaviour
         float Distance = HeadTargetDirection.magnitude;
         // The angle in degrees between the nurse's facing and the direction to the player.
         float AngleDirection = Vector3.Angle(transform.forward, HeadTargetDirection);
-        AngleDirection %= 360;
 
         if (Distance < DistanceDetection && AngleDirection < AngleDetection)
         {
